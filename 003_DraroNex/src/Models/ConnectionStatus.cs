@@ -1,0 +1,13 @@
+namespace DraroNex.Models
+{
+    /// <summary>
+    /// Connection states shown to the user.
+    /// </summary>
+    public enum ConnectionStatus
+    {
+        Connecting,
+        Connected,
+        Failed,
+        NotConnected
+    }
+}
