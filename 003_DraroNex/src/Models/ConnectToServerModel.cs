@@ -87,7 +87,7 @@ namespace DraroNex.Models
                     hostInformation.ConnectionParameters.Password = ExtensionClass.ConvertToSecureString(password);
                     hostInformation.ConnectionParameters.UserName = userName;
                     hostInformation.ConnectionParameters.AuthType = authType;
-                    hostInformation.Status = isConnected ? ConnectionStatus.Connected : ConnectionStatus.Disconnect;
+                    hostInformation.Status = isConnected ? ConnectionStatus.Connected : ConnectionStatus.Failed;
                     OnConnetionComplete(hostInformation);
                 }
             }
@@ -156,7 +156,7 @@ namespace DraroNex.Models
                     // text after a space.
                     hostInformation.ConnectionParameters.ServerName = hostName;
                     hostInformation.ConnectionParameters.AuthType = authType;
-                    hostInformation.Status = isConnected ? ConnectionStatus.Connected : ConnectionStatus.Disconnect;
+                    hostInformation.Status = isConnected ? ConnectionStatus.Connected : ConnectionStatus.Failed;
                     OnConnetionComplete(hostInformation);
                 }
             }

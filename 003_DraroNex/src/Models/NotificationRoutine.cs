@@ -229,8 +229,8 @@ namespace DraroNex.Models
 
         /// <summary>
         /// Reads the URL from config under the key's name, downloads and compares it, then always
-        /// raises OnUpdateReceived. LevelUpPage maps to NELU, ResourcesPage to Resources, and any
-        /// other key to Update.
+        /// raises OnUpdateReceived. LevelUpPage maps to LevelUp, ResourcesPage to Resources, and any
+        /// other key to MoreFreeTools.
         /// </summary>
         public void CheckServerDataStatus(DynamicServerPageKeysEnum key)
         {
@@ -249,7 +249,7 @@ namespace DraroNex.Models
 
                 if (this.OnUpdateReceived != null)
                 {
-                    this.OnUpdateReceived(dataAvailable, this.isFirstRun, key == DynamicServerPageKeysEnum.LevelUpPage ? MainTabs.NELU: key == DynamicServerPageKeysEnum.ResourcesPage ? MainTabs.Resources : MainTabs.Update); 
+                    this.OnUpdateReceived(dataAvailable, this.isFirstRun, key == DynamicServerPageKeysEnum.LevelUpPage ? MainTabs.LevelUp: key == DynamicServerPageKeysEnum.ResourcesPage ? MainTabs.Resources : MainTabs.MoreFreeTools); 
                 }
             }
             catch (Exception ex)

@@ -36,7 +36,7 @@ namespace DraroNex.Models
             // Only CSV is handled; other FileType values write nothing.
             switch(exportReportInfo.FileType) 
             {
-                case ReportFormat.CSV:
+                case ExportReportFileType.CSV:
                     ExportToCSV(exportReportInfo, fullFilePath);
                     break;
             }

@@ -5,6 +5,7 @@ namespace DraroNex.ViewModels
     using System.Threading;
     using System.Windows.Input;
     using Helper;
+    using Interfaces.Models;
     using Interfaces.ViewModels;
     using Interfaces.Views;
     using Models;

@@ -1,6 +1,5 @@
 using DraroNex.Helper;
 using DraroNex.Interfaces.Models;
-using DraroNex.Interfaces.Services;
 using DraroNex.Interfaces.ViewModels;
 using DraroNex.Interfaces.Views;
 using DraroNex.Models;

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using DraroNex.Factories;
 
 namespace DraroNex.Interfaces.Views
 {

@@ -1,0 +1,9 @@
+namespace DraroNex.Interfaces.Models
+{
+    /// <summary>
+    /// Marks the model behind the OpenProfile job; the job has no model members of its own.
+    /// </summary>
+    public interface IOpenProfileModel
+    {
+    }
+}

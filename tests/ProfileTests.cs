@@ -1,0 +1,64 @@
+using System.IO;
+using System.Linq;
+using DraroNex.Helper;
+using DraroNex.Models;
+using Xunit;
+
+namespace DraroNex.Tests
+{
+    public class ProfileTests : ProgramTest
+    {
+        [Fact]
+        public void FirstLoadBuildsTheActiveMasterFromTheGoldenCopyAndWritesIt()
+        {
+            Assert.False(Directory.Exists(IOHelper.ProfilesFolder));
+
+            MelretroProfileOperations.LoadMasterProfile();
+
+            Profile master = MelretroProfileOperations.GetActiveProfile();
+            Assert.Equal(MelretroProfileOperations.AllSearchString, master.Name);
+            Assert.Equal(Utility.LoadData<Profile>(IOHelper.GoldenProfilePath).SearchStringSettings.Select(x => x.Definition),
+                master.SearchStringSettings.Select(x => x.Definition));
+            Profile written = Utility.LoadData<Profile>(IOHelper.MasterProfilePath);
+            Assert.Equal(master.SearchStringSettings.Count, written.SearchStringSettings.Count);
+            Assert.True(written.IsActive);
+        }
+
+        [Fact]
+        public void SavedProfileLoadsAgainActiveAndMergesItsNewStringIntoTheMaster()
+        {
+            MelretroProfileOperations.LoadMasterProfile();
+            SearchStringSetting phone = MelretroProfileOperations.MasterProfile[0].SearchStringSettings.First(x => x.Name == "Phone").DeepClone();
+            var salary = new SearchStringSetting { Category = "Financial", Name = "Salary", Definition = "%salary%" };
+            MelretroProfileOperations.InactiveActiveProfile();
+            MelretroProfileOperations.AddProfile(new Profile { Name = "PAYROLL", IsActive = true, SearchStringSettings = { phone, salary } });
+            MelretroProfileOperations.SaveMasterProfile();
+
+            MelretroProfileOperations.LoadMasterProfile();
+
+            Profile payroll = MelretroProfileOperations.GetActiveProfile();
+            Assert.Equal("PAYROLL", payroll.Name);
+            Assert.Equal(new[] { "Phone", "Salary" }, payroll.SearchStringSettings.Select(x => x.Name));
+            var master = MelretroProfileOperations.MasterProfile[0].SearchStringSettings;
+            Assert.Single(master, x => x.Name == "Salary");
+            foreach (SearchStringSetting searchString in payroll.SearchStringSettings)
+                Assert.Equal(master.Single(x => x.Name == searchString.Name).Id, searchString.Id);
+            Assert.Equal(master.Count, master.Select(x => x.Id).Distinct().Count());
+        }
+
+        [Fact]
+        public void CorruptProfileIsRecordedAndRemoved()
+        {
+            Directory.CreateDirectory(IOHelper.ProfilesFolder);
+            string broken = Path.Combine(IOHelper.ProfilesFolder, "BROKEN.xml");
+            File.WriteAllText(broken, "<Profile><Name>");
+
+            MelretroProfileOperations.LoadMasterProfile();
+
+            Assert.Equal(new[] { "BROKEN.xml" }, MelretroProfileOperations.InvalidProfiles);
+            MelretroProfileOperations.RemoveInvalidProfiles();
+            Assert.False(File.Exists(broken));
+            Assert.False(MelretroProfileOperations.HasInvalidProfile);
+        }
+    }
+}
