@@ -57,13 +57,7 @@ namespace DraroNex
 
         protected override void OnExit(ExitEventArgs e)
         {
-            var container = MelretroAppContainer.ResolveInstance(typeof(MelretroAppContainer)) as MelretroAppContainer;
-            if (container != null)
-            {
-                MelretroProfileOperations.SaveMasterProfile();
-                Utility.SaveData(IOHelper.HostInformationPath, MelretroAppContainer.ResolveInstance(typeof(HostInformation)) as HostInformation);
-                container.Dispose();
-            }
+            MelretroAppContainer.Stop();
             base.OnExit(e);
         }
     }

@@ -33,6 +33,7 @@ namespace DraroNex
             // Dragging by the title grid replaces the system caption, which the window style of
             // None removes.
             melretroTitle.MouseLeftButtonDown += (object sender, MouseButtonEventArgs args) => { this.DragMove(); };            
+            SourceInitialized += (sender, args) => HwndSource.FromHwnd(new WindowInteropHelper(this).Handle).AddHook(WndProc);
             // Capping the height at the maximised primary screen height keeps the borderless
             // window from covering the taskbar when maximised.
             this.MaxHeight = SystemParameters.MaximizedPrimaryScreenHeight;

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using DraroNex.Interfaces.Models;
 using DraroNex.Interfaces.ViewModels;
+using DraroNex.Interfaces.Views;
 using DraroNex.Models;
 using DraroNex.ViewModels;
+using DraroNex.Views;
 
 namespace DraroNex.Helper
 {
@@ -47,7 +49,21 @@ namespace DraroNex.Helper
             container.Register(typeof(LevelUpViewModel), () => new LevelUpViewModel());
             container.Register(typeof(ResourcesViewModel), () => new ResourcesViewModel());
             container.Register(typeof(MoreFreeToolsViewModel), () => new MoreFreeToolsViewModel());
+            container.Register(typeof(IMainWindowView), () => new MainWindow());
+            container.Register(typeof(IMelretroMessageBox), () => new MelretroMessageBox());
             _current = container;
+        }
+
+        /// <summary>
+        /// Saves the profiles and the settings, then disposes the container, which raises OnDispose.
+        /// </summary>
+        public static void Stop()
+        {
+            if (_current == null)
+                return;
+            MelretroProfileOperations.SaveMasterProfile();
+            Utility.SaveData(IOHelper.HostInformationPath, ResolveInstance(typeof(HostInformation)) as HostInformation);
+            _current.Dispose();
         }
 
         /// <summary>

@@ -88,7 +88,8 @@ namespace DraroNex.Models
 
                 // DateTimeKey must already be set; CheckServerDataStatus assigns it just before
                 // this call.
-                isNewDataAvailable = this.CompareContent(this.DateTimeKey, valueFromSite);
+                // A page without a readable date brings no new data.
+                isNewDataAvailable = valueFromSite != DateTime.MinValue && this.CompareContent(this.DateTimeKey, valueFromSite);
             }
             catch (Exception ex)
             {
@@ -103,8 +104,8 @@ namespace DraroNex.Models
         /// </summary>
         private DateTime ReadDataFromSite()
         {
-            // Errors are logged and swallowed, so a missing tag or an unparsable date reaches
-            // CompareContent as DateTime.MinValue.
+            // Errors are logged and swallowed, so a missing tag or an unparsable date comes back as
+            // DateTime.MinValue.
             DateTime contentValueFromSite = new DateTime();
             try
             {

@@ -25,6 +25,7 @@ namespace DraroNex.ViewModels
             _dashboardViewModel = MelretroAppContainer.ResolveInstance(typeof(IDashboardViewModel)) as IDashboardViewModel;
             _notificationRountine = MelretroAppContainer.ResolveInstance(typeof(INotificationRoutine)) as INotificationRoutine;
             _resourcesView = MelretroAppContainer.ResolveInstance(typeof(IResourcesView)) as IResourcesView;
+            BeginNotificationUpdateProcess();
         }
 
         #endregion
