@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using DraroNex.Helper;
 using DraroNex.Interfaces.Models;
+using DraroNex.Interfaces.ViewModels;
 using DraroNex.Models;
 using SqlServerStandIn;
 using Xunit;
@@ -64,6 +65,27 @@ namespace DraroNex.Tests
             Server.Dispose();
             Assert.False(Connect(""));
             Assert.Equal(2, Completed.Count);
+        }
+
+        [Fact]
+        public void ReconnectsWithTheRememberedLoginAtTheNextStart()
+        {
+            ConnectionInfo connection = Resolve<HostInformation>().ConnectionParameters;
+            connection.ServerName = HostName;
+            connection.AuthType = AuthenticationType.SQLServer;
+            connection.UserName = Catalog.User;
+            connection.RememberMe = true;
+            connection.Password = ExtensionClass.ConvertToSecureString(Catalog.Password);
+            MelretroAppContainer.Stop();
+            MelretroAppContainer.Start();
+            Resolve<IConnectToServerModel>().OnConnetionComplete += Completed.Add;
+
+            Resolve<IConnectToServerViewModel>().ReConnect();
+
+            HostInformation host = Assert.Single(Completed);
+            Assert.Same(Resolve<HostInformation>(), host);
+            Assert.Equal(ConnectionStatus.Connected, host.Status);
+            Assert.Equal(HostName, host.ConnectionParameters.ServerName);
         }
 
         [Fact]

@@ -51,6 +51,11 @@ namespace DraroNex.Helper
             container.Register(typeof(MoreFreeToolsViewModel), () => new MoreFreeToolsViewModel());
             container.Register(typeof(IMainWindowView), () => new MainWindow());
             container.Register(typeof(IMelretroMessageBox), () => new MelretroMessageBox());
+            container.Register(typeof(IConnectToServerViewModel), () => new ConnectToServerViewModel());
+            container.Register(typeof(IDashboardView), () => new DashboardView());
+            container.Register(typeof(IConnectToServer), () => new ConnectToServer());
+            container.Register(typeof(IBrowseServers), () => new BrowseServers());
+            container.Register(typeof(ISelectExportFormat), () => new SelectExportFormat());
             _current = container;
         }
 

@@ -1269,6 +1269,7 @@ namespace DraroNex.ViewModels
             ConnectContent = _connect;
             TooltipContent = "Connect To SQL Server Instance";
 
+            _dashboardView = _dashboardView ?? MelretroAppContainer.ResolveInstance(typeof(IDashboardView)) as IDashboardView;
             if (_dashboardView != null)
             {
                 _dashboardView.ResetAll();

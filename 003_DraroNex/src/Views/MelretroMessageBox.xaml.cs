@@ -18,6 +18,8 @@ namespace DraroNex.Views
             InitializeComponent();
             _viewModel = MelretroAppContainer.ResolveInstance(typeof(IMelretroMessageBoxViewModel)) as IMelretroMessageBoxViewModel;
             DataContext = _viewModel;
+            // The close box of a shown window cancels it: the window is hidden, to be shown again.
+            Closing += (sender, e) => { if (IsVisible) { e.Cancel = true; _viewModel.CloseCommand.Execute(null); } };
         }
 
         public void ShowWindow(string message, MelretroMessageBoxIcon icon)
