@@ -56,6 +56,9 @@ namespace DraroNex.Helper
             container.Register(typeof(IConnectToServer), () => new ConnectToServer());
             container.Register(typeof(IBrowseServers), () => new BrowseServers());
             container.Register(typeof(ISelectExportFormat), () => new SelectExportFormat());
+            container.Register(typeof(ILevelUpView), () => new LevelUpView());
+            container.Register(typeof(IResourcesView), () => new ResourcesView());
+            container.Register(typeof(IMoreFreeToolsView), () => new MoreFreeToolsView());
             _current = container;
         }
 
