@@ -27,11 +27,7 @@ namespace DraroNex.Tests
         [Fact]
         public void SavedProfileLoadsAgainActiveAndMergesItsNewStringIntoTheMaster()
         {
-            MelretroProfileOperations.LoadMasterProfile();
-            SearchStringSetting phone = MelretroProfileOperations.MasterProfile[0].SearchStringSettings.First(x => x.Name == "Phone").DeepClone();
-            var salary = new SearchStringSetting { Category = "Financial", Name = "Salary", Definition = "%salary%" };
-            MelretroProfileOperations.InactiveActiveProfile();
-            MelretroProfileOperations.AddProfile(new Profile { Name = "PAYROLL", IsActive = true, SearchStringSettings = { phone, salary } });
+            AddActiveProfile("PAYROLL", "Phone").SearchStringSettings.Add(new SearchStringSetting { Category = "Financial", Name = "Salary", Definition = "%salary%" });
             MelretroProfileOperations.SaveMasterProfile();
 
             MelretroProfileOperations.LoadMasterProfile();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using DraroNex.Helper;
 using Xunit;
 
@@ -24,6 +25,20 @@ namespace DraroNex.Tests
         protected static T Resolve<T>() where T : class
         {
             return MelretroAppContainer.ResolveInstance(typeof(T)) as T;
+        }
+
+        /// <summary>
+        /// Loads the profiles, then makes a new profile of copies of the named master strings the
+        /// active one, as saving a new profile does.
+        /// </summary>
+        protected static Profile AddActiveProfile(string name, params string[] searchStringNames)
+        {
+            MelretroProfileOperations.LoadMasterProfile();
+            var profile = new Profile { Name = name, IsActive = true };
+            profile.SearchStringSettings.AddRange(MelretroProfileOperations.MasterProfile[0].SearchStringSettings.Where(x => searchStringNames.Contains(x.Name)).ToList().DeepClone());
+            MelretroProfileOperations.InactiveActiveProfile();
+            MelretroProfileOperations.AddProfile(profile);
+            return profile;
         }
 
         public virtual void Dispose()

@@ -59,6 +59,11 @@ namespace DraroNex.Helper
             container.Register(typeof(ILevelUpView), () => new LevelUpView());
             container.Register(typeof(IResourcesView), () => new ResourcesView());
             container.Register(typeof(IMoreFreeToolsView), () => new MoreFreeToolsView());
+            container.Register(typeof(IConfigureSearchViewModel), () => new ConfigureSearchViewModel());
+            container.Register(typeof(IConfigureSearch), () => new ConfigureSearch());
+            container.Register(typeof(IOpenProfile), () => new OpenProfile());
+            container.Register(typeof(ISaveNewProfile), () => new SaveNewProfile());
+            container.Register(typeof(IDeleteProfile), () => new DeleteProfile());
             _current = container;
         }
 

@@ -11,7 +11,7 @@ namespace DraroNex.Views
     /// Lists the SQL Server instances found on the network while the search runs; Enter or OK picks
     /// one.
     /// </summary>
-    public partial class BrowseServers : Window, IBrowseServers
+    public partial class BrowseServers : DialogWindow, IBrowseServers
     {
         private readonly IBrowseServersViewModel _viewModel;
 
@@ -20,8 +20,7 @@ namespace DraroNex.Views
             InitializeComponent();
             _viewModel = MelretroAppContainer.ResolveInstance(typeof(IBrowseServersViewModel)) as IBrowseServersViewModel;
             DataContext = _viewModel;
-            // The close box of a shown window cancels it: the window is hidden, to be shown again.
-            Closing += (sender, e) => { if (IsVisible) { e.Cancel = true; _viewModel.CancelCommand.Execute(null); } };
+            CancelOnClose(_viewModel.CancelCommand);
         }
 
         /// <summary>
@@ -41,7 +40,7 @@ namespace DraroNex.Views
 
         public void HideDailog()
         {
-            Hide();
+            HideWindow();
         }
 
         public void ProcessCompleted()

@@ -8,7 +8,7 @@ namespace DraroNex.Views
     /// <summary>
     /// The connect dialog, shown modally until a connection is made or it is cancelled.
     /// </summary>
-    public partial class ConnectToServer : Window, IConnectToServer
+    public partial class ConnectToServer : DialogWindow, IConnectToServer
     {
         private readonly IConnectToServerViewModel _viewModel;
 
@@ -17,8 +17,7 @@ namespace DraroNex.Views
             InitializeComponent();
             _viewModel = MelretroAppContainer.ResolveInstance(typeof(IConnectToServerViewModel)) as IConnectToServerViewModel;
             DataContext = _viewModel;
-            // The close box of a shown window cancels it: the window is hidden, to be shown again.
-            Closing += (sender, e) => { if (IsVisible) { e.Cancel = true; _viewModel.CancelCommand.Execute(null); } };
+            CancelOnClose(_viewModel.CancelCommand);
         }
 
         public bool IsConnectToServerLaunched => IsVisible;
@@ -26,16 +25,6 @@ namespace DraroNex.Views
         public void ShowWindow()
         {
             ShowDialog();
-        }
-
-        public void HideWindow()
-        {
-            Hide();
-        }
-
-        public void CloseWindow()
-        {
-            Close();
         }
 
         private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)

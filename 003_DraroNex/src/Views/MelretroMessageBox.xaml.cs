@@ -9,7 +9,7 @@ namespace DraroNex.Views
     /// <summary>
     /// The program's modal message box: a message, an icon and a pair of buttons.
     /// </summary>
-    public partial class MelretroMessageBox : Window, IMelretroMessageBox
+    public partial class MelretroMessageBox : DialogWindow, IMelretroMessageBox
     {
         private readonly IMelretroMessageBoxViewModel _viewModel;
 
@@ -18,8 +18,7 @@ namespace DraroNex.Views
             InitializeComponent();
             _viewModel = MelretroAppContainer.ResolveInstance(typeof(IMelretroMessageBoxViewModel)) as IMelretroMessageBoxViewModel;
             DataContext = _viewModel;
-            // The close box of a shown window cancels it: the window is hidden, to be shown again.
-            Closing += (sender, e) => { if (IsVisible) { e.Cancel = true; _viewModel.CloseCommand.Execute(null); } };
+            CancelOnClose(_viewModel.CloseCommand);
         }
 
         public void ShowWindow(string message, MelretroMessageBoxIcon icon)
@@ -48,16 +47,6 @@ namespace DraroNex.Views
             negativeButton.Visibility = captions.Length > 1 ? Visibility.Visible : Visibility.Collapsed;
             ShowDialog();
             return _viewModel.IsPositive;
-        }
-
-        public void HideWindow()
-        {
-            Hide();
-        }
-
-        public void CloseWindow()
-        {
-            Close();
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Windows;
 using DraroNex.Helper;
 using DraroNex.Interfaces.ViewModels;
 using DraroNex.Interfaces.Views;
@@ -8,7 +7,7 @@ namespace DraroNex.Views
     /// <summary>
     /// Asks whether to export to CSV and, through the save dialog, for the file.
     /// </summary>
-    public partial class SelectExportFormat : Window, ISelectExportFormat
+    public partial class SelectExportFormat : DialogWindow, ISelectExportFormat
     {
         private readonly ISelectExportFormatViewModel _viewModel;
 
@@ -17,8 +16,7 @@ namespace DraroNex.Views
             InitializeComponent();
             _viewModel = MelretroAppContainer.ResolveInstance(typeof(ISelectExportFormatViewModel)) as ISelectExportFormatViewModel;
             DataContext = _viewModel;
-            // The close box of a shown window cancels it: the window is hidden, to be shown again.
-            Closing += (sender, e) => { if (IsVisible) { e.Cancel = true; _viewModel.ExitSelectExportFormatWindowCommand.Execute(null); } };
+            CancelOnClose(_viewModel.ExitSelectExportFormatWindowCommand);
         }
 
         /// <summary>
@@ -31,16 +29,6 @@ namespace DraroNex.Views
             ShowDialog();
             fileName = _viewModel.FileName;
             return !string.IsNullOrEmpty(fileName);
-        }
-
-        public void HideWindow()
-        {
-            Hide();
-        }
-
-        public void CloseWindow()
-        {
-            Close();
         }
     }
 }
