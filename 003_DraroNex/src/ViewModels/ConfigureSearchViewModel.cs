@@ -279,9 +279,17 @@ namespace DraroNex.ViewModels
                 SaveNewProfile();
                 return;
             }
-            MelretroProfileOperations.GetActiveProfile().SearchStringSettings = SearchStrings.Where(x => x.IsSelected).ToList().DeepClone();
+            MelretroProfileOperations.GetActiveProfile().SearchStringSettings = CopySelectedStrings();
             MelretroProfileOperations.SaveMasterProfile();
             IsSaveProfileActive = false;
+        }
+
+        /// <summary>
+        /// Copies of the selected strings, for a profile to own apart from the list on screen.
+        /// </summary>
+        private List<SearchStringSetting> CopySelectedStrings()
+        {
+            return SearchStrings.Where(x => x.IsSelected).ToList().DeepClone();
         }
 
         private void SaveNewProfile()
@@ -289,7 +297,7 @@ namespace DraroNex.ViewModels
             string profileName = (MelretroAppContainer.ResolveInstance(typeof(ISaveNewProfile)) as ISaveNewProfile).ShowWindow();
             if (string.IsNullOrEmpty(profileName))
                 return;
-            var profile = new Profile { Name = profileName, IsActive = true, SearchStringSettings = SearchStrings.Where(x => x.IsSelected).ToList().DeepClone() };
+            var profile = new Profile { Name = profileName, IsActive = true, SearchStringSettings = CopySelectedStrings() };
             MelretroProfileOperations.InactiveActiveProfile();
             MelretroProfileOperations.ProcessToPutIdentifier(profile);
             MelretroProfileOperations.AddProfile(profile);

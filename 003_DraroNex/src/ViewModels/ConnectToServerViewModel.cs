@@ -68,8 +68,8 @@ namespace DraroNex.ViewModels
                 if (value == BrowseForMore)
                 {
                     value = (MelretroAppContainer.ResolveInstance(typeof(IBrowseServers)) as IBrowseServers).ShowBrowseServers();
-                    if (value != null && !HostNames.Contains(value))
-                        HostNames.Insert(HostNames.Count - 1, value);
+                    if (value != null)
+                        AddHostName(value);
                     EnteredHostName = value ?? EnteredHostName;
                 }
                 _hostNameSelected = value;
@@ -143,10 +143,18 @@ namespace DraroNex.ViewModels
             AuthenticationType authType = (AuthenticationType)Enum.Parse(typeof(AuthenticationType), AuthenticationTypeSelected);
             if (TryConnect(hostName, authType, UserName, Password))
             {
-                if (!HostNames.Contains(hostName, StringComparer.OrdinalIgnoreCase))
-                    HostNames.Insert(HostNames.Count - 1, hostName);
+                AddHostName(hostName);
                 ConnectToServerView.HideWindow();
             }
+        }
+
+        /// <summary>
+        /// Lists a server once, whatever its case, before the browse entry.
+        /// </summary>
+        private void AddHostName(string hostName)
+        {
+            if (!HostNames.Contains(hostName, StringComparer.OrdinalIgnoreCase))
+                HostNames.Insert(HostNames.Count - 1, hostName);
         }
 
         /// <summary>
