@@ -82,6 +82,7 @@ namespace DraroNex.Tests
 
             Resolve<IConnectToServerViewModel>().ReConnect();
 
+            Assert.Equal(Catalog.Password, Resolve<IConnectToServerViewModel>().Password);
             HostInformation host = Assert.Single(Completed);
             Assert.Same(Resolve<HostInformation>(), host);
             Assert.Equal(ConnectionStatus.Connected, host.Status);

@@ -43,6 +43,7 @@ namespace DraroNex.ViewModels
             UserName = connection.UserName;
             IsRemember = connection.RememberMe;
             IsAutoConnect = _hostInformation.IsAutoConnected;
+            Password = RememberedPassword;
             InitialText = "Enter or select a server";
         }
 
@@ -102,7 +103,8 @@ namespace DraroNex.ViewModels
         }
 
         /// <summary>
-        /// Set by the view's password box; never shown.
+        /// Starts as the remembered password (empty when none), which the view puts in its password
+        /// box; then set by that box.
         /// </summary>
         public string Password { get; set; }
 
@@ -124,6 +126,15 @@ namespace DraroNex.ViewModels
 
         private IConnectToServer ConnectToServerView => MelretroAppContainer.ResolveInstance(typeof(IConnectToServer)) as IConnectToServer;
 
+        private string RememberedPassword
+        {
+            get
+            {
+                byte[] encrypted = _hostInformation.ConnectionParameters.EncryptedString;
+                return encrypted == null ? string.Empty : CryptoHelper.Decrypt(encrypted);
+            }
+        }
+
         /// <summary>
         /// Connects with the server, authentication and login last used; the remembered password is
         /// decrypted for it.
@@ -131,8 +142,7 @@ namespace DraroNex.ViewModels
         public void ReConnect()
         {
             ConnectionInfo connection = _hostInformation.ConnectionParameters;
-            string password = connection.EncryptedString == null ? string.Empty : CryptoHelper.Decrypt(connection.EncryptedString);
-            TryConnect(connection.ServerName, connection.AuthType, connection.UserName, password);
+            TryConnect(connection.ServerName, connection.AuthType, connection.UserName, RememberedPassword);
         }
 
         private void Connect()

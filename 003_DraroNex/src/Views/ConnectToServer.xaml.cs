@@ -17,6 +17,7 @@ namespace DraroNex.Views
             InitializeComponent();
             _viewModel = MelretroAppContainer.ResolveInstance(typeof(IConnectToServerViewModel)) as IConnectToServerViewModel;
             DataContext = _viewModel;
+            passwordBox.Password = _viewModel.Password;
             CancelOnClose(_viewModel.CancelCommand);
         }
 
