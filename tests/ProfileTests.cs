@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using DraroNex.Helper;
+using DraroNex.Interfaces.ViewModels;
 using DraroNex.Models;
 using Xunit;
 
@@ -22,6 +23,22 @@ namespace DraroNex.Tests
             Profile written = Utility.LoadData<Profile>(IOHelper.MasterProfilePath);
             Assert.Equal(master.SearchStringSettings.Count, written.SearchStringSettings.Count);
             Assert.True(written.IsActive);
+
+            // With neither the master file nor the golden copy, the master list stays empty.
+            string golden = IOHelper.GoldenProfilePath, away = Path.Combine(DataFolder, "GoldenProfile.xml");
+            File.Move(golden, away);
+            try
+            {
+                File.Delete(IOHelper.MasterProfilePath);
+                MelretroProfileOperations.LoadMasterProfile();
+                Assert.False(MelretroProfileOperations.IsMasterProfileValid);
+                Resolve<IConfigureSearchViewModel>().InitData();
+                Assert.Empty(Resolve<IConfigureSearchViewModel>().SearchStrings);
+            }
+            finally
+            {
+                File.Move(away, golden);
+            }
         }
 
         [Fact]

@@ -148,9 +148,9 @@ namespace DraroNex.Helper
         /// <returns>list of SearchStringSetting</returns>
         public static List<SearchStringSetting> AllSearchStrings(Profile profileFromUI)
         {
-            // Index 0 is assumed to be the master profile holding every known string; throws if
-            // the master list is empty, because this method does not check IsMasterProfileValid.
-            List<SearchStringSetting> allStrings = MasterProfile[0].SearchStringSettings.DeepClone();
+            // Index 0 is the master profile holding every known string; an empty master list has
+            // no strings.
+            List<SearchStringSetting> allStrings = IsMasterProfileValid ? MasterProfile[0].SearchStringSettings.DeepClone() : new List<SearchStringSetting>();
             // Strings are matched by name, category and definition, not by Id, so a profile string
             // whose Id was never assigned from the master still marks the right entry as selected.
             if(profileFromUI != null && profileFromUI.Name != AllSearchString)
@@ -444,9 +444,8 @@ namespace DraroNex.Helper
             //if for any reason this master profile does not have any active profile it will be set to true
             //this should not happen still sudden modification to the files will result in this scenario
             var activeProfile = GetActiveProfile();
-            // MasterProfile never returns null, so this always runs when nothing is active; if the
-            // master list is empty, index 0 throws here, outside the try block.
-            if (activeProfile == null && MasterProfile != null)
+            // An empty master list has no profile to make active.
+            if (activeProfile == null && IsMasterProfileValid)
             {
                 MasterProfile[0].IsActive = true;
             }
