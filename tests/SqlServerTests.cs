@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using DraroNex.Exceptions;
 using DraroNex.Helper;
 using DraroNex.Interfaces.Models;
 using DraroNex.Interfaces.ViewModels;
@@ -90,6 +92,14 @@ namespace DraroNex.Tests
         }
 
         [Fact]
+        public void BrowsingForServersEndsEvenWhenTheNetworkCannotBeSearched()
+        {
+            bool completed = false;
+            new BrowseServersModel(names => { }, () => completed = true).GetServerMachinesInfo();
+            Assert.True(completed);
+        }
+
+        [Fact]
         public void ListsUserDatabasesAndTheirTables()
         {
             Connect(Catalog.Password);
@@ -97,9 +107,12 @@ namespace DraroNex.Tests
 
             Assert.Equal(new[] { "Archive", "HumanResources", "Sales" }, dashboard.PopulateDatabases());
             Assert.Equal(new[] { "billing.Payment", "dbo.Customer", "dbo.Product" }, dashboard.PopulateTables("Sales"));
+
+            Resolve<HostInformation>().ConnectionParameters.Password = ExtensionClass.ConvertToSecureString("wrong");
+            Assert.StartsWith("Failed to get database list.", Assert.Throws<DatabaseException>(() => dashboard.PopulateDatabases()).Message);
         }
 
-        protected List<List<DatabaseTableSummary>> Search(string database, Action<List<DatabaseTableSummary>> onBatch = null)
+        protected List<List<DatabaseTableSummary>> Search(string database, Action<List<DatabaseTableSummary>> onBatch = null, bool completes = true)
         {
             var dashboard = Resolve<IDashboardModel>();
             var batches = new List<List<DatabaseTableSummary>>();
@@ -109,7 +122,7 @@ namespace DraroNex.Tests
                 batches.Add(batch.ToList());
                 onBatch?.Invoke(batch);
             }, done => completed = done);
-            Assert.True(completed);
+            Assert.Equal(completes, completed);
             return batches;
         }
 
@@ -117,16 +130,21 @@ namespace DraroNex.Tests
         public void SummarisesEachMatchingTableInBatchesOfTen()
         {
             Connect(Catalog.Password);
+            int pooled = Server.OpenConnections;
 
             List<DatabaseTableSummary> sales = Assert.Single(Search("Sales"));
             Assert.Equal(new[] { "billing.Payment", "dbo.Customer" }, sales.Select(x => x.SchemaTableName));
             Assert.All(sales, x => Assert.Equal("Sales", x.DatabaseName));
             Assert.Equal(new[] { 1, 4 }, sales.Select(x => x.ColumnsIdentified));
             Assert.Equal(new[] { 900, 2500 }, sales.Select(x => x.RowCount));
-            // The used pages are summed once per matched column: 512 pages x 4 columns x 8 KB.
-            Assert.Equal(new[] { "1.00", "16.00" }, sales.Select(x => x.SizeString));
+            // Used pages x 8 KB, once per table however many of its columns match: 512 x 8 KB.
+            Assert.Equal(new[] { "1.00", "4.00" }, sales.Select(x => x.SizeString));
 
             Assert.Equal(new[] { 10, 2 }, Search("Archive").Select(x => x.Count));
+            Assert.True(SpinWait.SpinUntil(() => Server.OpenConnections == pooled, 5000), Server.OpenConnections - pooled + " connections left open");
+
+            // A database gone since its tables were listed fails the search.
+            Assert.ThrowsAny<Exception>(() => Resolve<IDashboardModel>().PopulateDatabaseTableSummary("Dropped", new List<string> { "dbo.Customer" }, batch => { }, done => { }));
         }
 
         [Fact]
@@ -135,7 +153,7 @@ namespace DraroNex.Tests
             Connect(Catalog.Password);
             var dashboard = Resolve<IDashboardModel>();
 
-            var batches = Search("Archive", batch => dashboard.CancelOperation = batch.Count == 10);
+            var batches = Search("Archive", batch => dashboard.CancelOperation = batch.Count == 10, false);
 
             Assert.Equal(new[] { 10, 0 }, batches.Select(x => x.Count));
             Assert.False(dashboard.CancelOperation);
@@ -153,17 +171,18 @@ namespace DraroNex.Tests
                 customer.Select(x => x.MatchedColmuns + ":" + x.StringMatched));
             Assert.All(customer, x => Assert.Equal("dbo.Customer", x.SchemaTableName));
             ColumnDetails card = Assert.Single(dashboard.PopulateColumnDetails(summaries[0].RecordIdentifier));
-            Assert.Equal("Sales billing.Payment CreditCardNumber varchar 8000 %card%num%",
+            Assert.Equal("Sales billing.Payment CreditCardNumber varchar 19 %card%num%",
                 string.Join(" ", card.DatabaseName, card.SchemaTableName, card.MatchedColmuns, card.DataType, card.MaxLength, card.StringMatched));
 
             string csv = Path.Combine(DataFolder, "export.csv");
             dashboard.OnDashboardExportReport += report => Resolve<ISelectExportFormatModel>().SaveFile(report, csv);
+            card.MatchedColmuns = "Card \"Number\", Old";
             dashboard.DashboardExportReport(customer.Concat(new[] { card }).ToList());
 
             string[] lines = File.ReadAllLines(csv);
             Assert.Equal("Database Name,Schema.Table,Columns Matched,Column Type,Max Length,String Matched", lines[0]);
             Assert.Equal(6, lines.Length);
-            Assert.Equal("Sales,billing.Payment,CreditCardNumber,varchar,8000,%card%num%", lines[5]);
+            Assert.Equal("Sales,billing.Payment,\"Card \"\"Number\"\", Old\",varchar,19,%card%num%", lines[5]);
         }
     }
 }

@@ -62,11 +62,15 @@ namespace SqlServerStandIn
 
         public string User, Password;
         readonly Dictionary<string, List<Table>> _databases = new Dictionary<string, List<Table>>(StringComparer.OrdinalIgnoreCase);
+        // sys.types: each type's own max length, which a column of it may declare shorter.
+        readonly Dictionary<string, int> _typeMaxLengths = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
         public static Catalog Load(string path)
         {
             XElement root = XDocument.Load(path).Root;
             var catalog = new Catalog { User = (string)root.Attribute("user"), Password = (string)root.Attribute("password") };
+            foreach (XElement type in root.Elements("type"))
+                catalog._typeMaxLengths[(string)type.Attribute("name")] = (int)type.Attribute("maxLength");
             foreach (XElement database in root.Elements("database"))
             {
                 catalog._databases[(string)database.Attribute("name")] = database.Elements("table").Select(t => new Table
@@ -125,17 +129,21 @@ namespace SqlServerStandIn
                 Table table = Find(tables, Parameter(parameters, "@tableName"));
                 int matched = table == null ? 0 : Matching(table, Patterns(text, parameters)).Select(c => c.Name.ToLowerInvariant()).Distinct().Count();
                 // The query sums the used pages over its join with the matched columns, so each
-                // matched column adds the table's pages once more, as it does on a real server.
+                // matched column adds the table's pages once more, as it does on a real server,
+                // unless the sum is divided by the matched column count.
+                int repeats = Contains(text, "/ COUNT(DISTINCT c.Name)") ? 1 : matched;
                 if (matched > 0)
-                    result.Rows.Add(new object[] { database, table.SchemaTable, table.UsedPages * matched * 8.0 / 1024.0, matched });
+                    result.Rows.Add(new object[] { database, table.SchemaTable, table.UsedPages * repeats * 8.0 / 1024.0, matched });
                 return result;
             }
             if (Contains(text, "INNER JOIN sys.types"))
             {
                 var result = new Result("DatabaseName", ColumnKind.Text, "SchemaTable", ColumnKind.Text, "MatchedColumns", ColumnKind.Text, "DataType", ColumnKind.Text, "Length", ColumnKind.Int);
                 Table table = Find(tables, Parameter(parameters, "@tableName"));
+                // c.max_length is the column's own, dt.max_length its type's.
+                bool columnLength = Contains(text, "c.max_length");
                 if (table != null)
-                    result.Rows.AddRange(Matching(table, Patterns(text, parameters)).Select(c => new object[] { database, table.SchemaTable, c.Name, c.Type, c.MaxLength }));
+                    result.Rows.AddRange(Matching(table, Patterns(text, parameters)).Select(c => new object[] { database, table.SchemaTable, c.Name, c.Type, columnLength ? c.MaxLength : _typeMaxLengths[c.Type] }));
                 return result;
             }
             throw new SqlError(50000, 16, "The SQL Server stand-in does not know this statement: " + text);
@@ -161,12 +169,13 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// The LIKE patterns of the statement's "c.name LIKE @p" terms; with none, the statement's
-        /// WHERE clause is missing and its text does not parse.
+        /// WHERE clause is missing and its text does not parse, unless it is "WHERE (1 = 0", which
+        /// nothing matches.
         /// </summary>
         static List<string> Patterns(string text, IDictionary<string, string> parameters)
         {
             List<string> patterns = LikeParameter.Matches(text).Cast<Match>().Select(m => Parameter(parameters, m.Groups[1].Value)).ToList();
-            if (patterns.Count == 0)
+            if (patterns.Count == 0 && !Contains(text, "WHERE (1 = 0"))
                 throw new SqlError(102, 15, "Incorrect syntax near ')'.");
             return patterns;
         }

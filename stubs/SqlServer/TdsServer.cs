@@ -15,6 +15,7 @@ namespace SqlServerStandIn
     {
         readonly Catalog _catalog;
         readonly TcpListener _listener;
+        int _openConnections;
 
         public TdsServer(Catalog catalog, int port)
         {
@@ -23,6 +24,11 @@ namespace SqlServerStandIn
         }
 
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+        /// <summary>
+        /// Client connections accepted and not yet closed.
+        /// </summary>
+        public int OpenConnections => _openConnections;
 
         public void Start()
         {
@@ -34,7 +40,12 @@ namespace SqlServerStandIn
                     TcpClient client;
                     try { client = _listener.AcceptTcpClient(); }
                     catch (Exception) { return; }
-                    new Thread(() => new Connection(_catalog, client).Serve()) { IsBackground = true }.Start();
+                    Interlocked.Increment(ref _openConnections);
+                    new Thread(() =>
+                    {
+                        new Connection(_catalog, client).Serve();
+                        Interlocked.Decrement(ref _openConnections);
+                    }) { IsBackground = true }.Start();
                 }
             }) { IsBackground = true }.Start();
         }

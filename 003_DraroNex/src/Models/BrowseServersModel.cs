@@ -76,7 +76,9 @@ namespace DraroNex.Models
             }
             catch (Exception ex)
             {
+                // Logged by the exception; completion is still reported, so callers stop waiting.
                 new Exceptions.ConnectToServerException(ex.Message, ex);
+                _populateServerNamesComplete();
             }
             finally
             {

@@ -131,9 +131,8 @@ namespace DraroNex.Models
             }
             catch (Exception ex)
             {
-                // The exception is built but not thrown, so any failure returns whatever names
-                // were read before it, possibly none.
-                DatabaseException databaseException = new DatabaseException("Failed to get database list. More details - " + ex.Message);
+                // Thrown, so the caller's error handler shows why no database list came back.
+                throw new DatabaseException("Failed to get database list. More details - " + ex.Message);
             }
 
             return databases;
@@ -192,6 +191,7 @@ namespace DraroNex.Models
         public void PopulateDatabaseTableSummary(string databaseName, List<string> tables, Action<List<DatabaseTableSummary>> executionInProgress, Action<bool> executionCompleted)
         {
             List<DatabaseTableSummary> databaseTableSummary = new List<DatabaseTableSummary>();
+            bool completed = true;
 
             List<string> columnNames = new List<string>();
             List<SearchStringSetting> searchStrings = MelretroProfileOperations.GetActiveProfileSearchStrings();
@@ -206,10 +206,11 @@ namespace DraroNex.Models
                 }
                 databaseName = string.Format("[{0}]", databaseName);
                 // Used space is pages times 8 KB over 1024, e.g. 256 used pages gives 2.00 MB.
-                // MatchedColumns counts distinct column names.
+                // Each matched column repeats the table's allocation rows in the join, so the sum
+                // is divided by the matched column count. MatchedColumns counts distinct column names.
                 string query = string.Format(@"USE {0}; SELECT db_name() as DatabaseName,  
                         SCHEMA_NAME(t.schema_id)+'.'+t.name AS SchemaTable, 
-                        (SUM(a.used_pages) * 8.0 ) / 1024.0 AS UsedDataSpaceMB, 
+                        (SUM(a.used_pages) * 8.0 ) / 1024.0 / COUNT(DISTINCT c.Name) AS UsedDataSpaceMB, 
                         COUNT(DISTINCT c.Name) AS MatchedColumns
                         FROM sys.tables AS t
                         INNER JOIN sys.columns c ON t.OBJECT_ID = c.OBJECT_ID
@@ -230,8 +231,8 @@ namespace DraroNex.Models
                     columnNames.AddRange(searchItems);
                 }
 
-                // With no patterns, no " WHERE (" is written, yet the text appended next still
-                // begins with ")".
+                // With no patterns nothing can match, and " WHERE (1 = 0" opens the clause that the
+                // text appended next closes with ")".
                 if (columnNames.Count > 0)
                 {
                     int ctr = 0;
@@ -245,6 +246,10 @@ namespace DraroNex.Models
                         command.Parameters.AddWithValue(searchItem, name.ToLower());
                         ctr++;
                     }
+                }
+                else
+                {
+                    sb.Append(" WHERE (1 = 0");
                 }
                 // index_id 0 or 1 keeps only the heap or clustered index, so each table's space is
                 // counted once.
@@ -262,6 +267,7 @@ namespace DraroNex.Models
                     if (CancelOperation)
                     {
                         CancelOperation = false;
+                        completed = false;
                         break;
                     }
 
@@ -316,29 +322,35 @@ namespace DraroNex.Models
             }
             catch (Exception ex)
             {
+                // A failed search closes its connection and throws, so the caller can tell it from
+                // an empty one.
                 _log.Error(ex.Message);
+                connection.Close();
+                throw;
             }
 
-            // Remaining rows, or an empty list, are always delivered before completion is
-            // reported.
+            // Remaining rows, or an empty list, are delivered before completion is reported.
             if (databaseTableSummary.Count < bufferSize)
             {
                 executionInProgress(databaseTableSummary);
                 databaseTableSummary.Clear();
             }
 
-            // Completion is reported as true even when the search failed or was cancelled.
-            executionCompleted(true);
+            // Completion is reported as false when the search was cancelled.
+            executionCompleted(completed);
 
         }
 
         public void ClearCache()
         {
             // Pending tasks are forgotten only when the cache holds entries.
-            if (_columnDetailsCache != null && _columnDetailsCache.Count > 0)
+            lock (_lock)
             {
-                _columnDetailsCache.Clear();
-                _waitList.Clear();
+                if (_columnDetailsCache != null && _columnDetailsCache.Count > 0)
+                {
+                    _columnDetailsCache.Clear();
+                    _waitList.Clear();
+                }
             }
         }
 
@@ -355,6 +367,7 @@ namespace DraroNex.Models
                                             WHERE object_id=OBJECT_ID(@schematable) AND 
                                             (index_id=0 or index_id=1)", databaseName);
 
+                using (connection)
                 using (SqlCommand cmd = new SqlCommand(commandText, connection))
                 {
                     connection.Open();
@@ -421,10 +434,10 @@ namespace DraroNex.Models
                             tempsearchPattern = temp.Length == 1 ? searchItem.Replace("_", string.Empty) : searchItem;
                         }
 
-                        // LIKE is translated to an anchored regex: % becomes ".*?" and _ stays
-                        // literal, e.g. "cust%" becomes "^cust.*?$". Other regex characters in the
+                        // LIKE is translated to an anchored regex: % becomes ".*?" and _ any one
+                        // character, e.g. "cust%" becomes "^cust.*?$". Other regex characters in the
                         // pattern are not escaped.
-                        var searchPattern = string.Format("^{0}$", tempsearchPattern.Replace("%", ".*?"));
+                        var searchPattern = string.Format("^{0}$", tempsearchPattern.Replace("%", ".*?").Replace("_", "."));
                         if (columnDetailsByRecordIdentifier.Any(x => System.Text.RegularExpressions.Regex.IsMatch(x.MatchedColmuns.ToLower(), searchPattern)))
                         {
                             // Clones are taken so StringMatched is not written onto the cached
@@ -455,7 +468,8 @@ namespace DraroNex.Models
             return columnDetails;
         }
 
-        private readonly object _lock = new object();
+        // Static like the cache it guards, so every instance takes the same lock.
+        private static readonly object _lock = new object();
 
         public bool CancelOperation { get => _cancelOperation; set => _cancelOperation = value; }
 
@@ -487,7 +501,7 @@ namespace DraroNex.Models
                                         SCHEMA_NAME(t.schema_id)+'.'+t.name AS SchemaTable, 
                                         c.Name AS MatchedColumns,
                                         dt.name As DataType,
-                                        dt.max_length as Length
+                                        c.max_length as Length
                                         FROM sys.tables AS t
                                         INNER JOIN sys.columns c ON t.OBJECT_ID = c.OBJECT_ID
                                         INNER JOIN sys.types dt ON c.system_type_id = dt.user_type_id
@@ -523,6 +537,10 @@ namespace DraroNex.Models
                         ctr++;
                     }
                 }
+                else
+                {
+                    sb.Append(" WHERE (1 = 0");
+                }
 
                 string commandText = string.Format(query, databaseName, sb.ToString());
 
@@ -543,6 +561,7 @@ namespace DraroNex.Models
                 command.Parameters.AddWithValue("@tableName", tableName);
                 command.CommandText = commandText;
                 command.Connection = connection;
+                using (connection)
                 using (SqlCommand cmd = command)
                 {
                     connection.Open();

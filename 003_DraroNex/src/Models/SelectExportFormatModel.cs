@@ -3,6 +3,7 @@ namespace DraroNex.Models
     using System;
     using System.Diagnostics;
     using System.IO;
+    using System.Linq;
     using System.Text;
     using Helper;
     using Interfaces.Models;
@@ -52,6 +53,7 @@ namespace DraroNex.Models
         ///
         private void ExportToCSV(ExportReportModel exportReportInfo, string fullFilePath)
         {
+            bool written = false;
             try
             {
                 string delimeter = ",";
@@ -80,19 +82,30 @@ namespace DraroNex.Models
                         titles[4] = Convert.ToString(column.MaxLength);
                         titles[5] = column.StringMatched;
                         
-                        sb.AppendLine(string.Join(delimeter, titles));
+                        sb.AppendLine(string.Join(delimeter, titles.Select(QuoteField)));
                     }
                 }
-                // Overwrites any existing file. Write and open errors are only logged below, and
-                // the caller gets no signal.
+                // Overwrites any existing file. A write error reaches the caller; an error opening
+                // the written file is only logged below.
                 File.WriteAllText(fullFilePath, sb.ToString());
+                written = true;
                 this.OpenFile(fullFilePath);
             }
 
             catch (Exception exit)
             {
                 this._log.Error(exit.Message, exit);
+                if (!written)
+                    throw;
             }
+        }
+
+        /// <summary>
+        /// A field holding a comma, quote or line break is quoted, with its quotes doubled.
+        /// </summary>
+        private static string QuoteField(string field)
+        {
+            return field != null && field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) >= 0 ? "\"" + field.Replace("\"", "\"\"") + "\"" : field;
         }
 
         /// <summary>

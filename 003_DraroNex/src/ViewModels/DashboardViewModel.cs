@@ -395,8 +395,8 @@ namespace DraroNex.ViewModels
 
         /// <summary>
         /// Tables are cached per database under the upper-cased name, so "Sales" and "SALES" share
-        /// one entry. An entry holding an empty list is treated as missing and queried again; Add
-        /// would then throw on the key that already exists.
+        /// one entry. An entry holding an empty list is treated as missing, queried again and
+        /// replaced.
         /// </summary>
         private void PopulateTableList(object obj)
         {
@@ -408,7 +408,7 @@ namespace DraroNex.ViewModels
             if (result1 == null || result1.Count == 0)
             {
                 result1 = _dashboardModel.PopulateTables(DatabaseSelected);
-                _databaseTablesCache.Add(DatabaseSelected.ToUpper(), result1);
+                _databaseTablesCache[DatabaseSelected.ToUpper()] = result1;
             }
 
             // The placeholder always sits at index 0, and selecting it means all tables of the
@@ -961,10 +961,9 @@ namespace DraroNex.ViewModels
 
         private void RefreshDatabases(object obj)
         {
-            // The work is posted to the UI thread, so this command body returns at once and
-            // RefreshDatabasesCompleted may run before the post does; the database query itself
-            // then runs on the UI thread.
-            ViewContext.Post((x) =>
+            // The work is sent to the UI thread, where the database query runs; a failed query
+            // comes back here and reaches RefreshDatabasesException.
+            ViewContext.Send((x) =>
             {
                 Databases.Clear();
                 // Setting an empty string clears results but skips the table load, because the
@@ -980,8 +979,7 @@ namespace DraroNex.ViewModels
         {
             ColumnIdentifiedCount = 0;
             TableSelected = Tables.First();
-            // The placeholder is inserted at index 0. If the posted refresh has not run yet, this
-            // acts on the old list, which is later replaced without the placeholder.
+            // The placeholder is inserted at index 0 of the refreshed list.
             Databases.Insert(0, SelectBlankDatabaseText);
             DatabaseSelected = Databases.First();
             // Table lists are cached per server, so the cache is emptied whenever the database
@@ -997,8 +995,8 @@ namespace DraroNex.ViewModels
 
         private void RefreshTables(object obj)
         {
-            // As in RefreshDatabases, the query runs in a post to the UI thread, and the completed
-            // handler can act on the old Tables instance before the post replaces it.
+            // The query runs in a post to the UI thread, and the completed handler can act on the
+            // old Tables instance before the post replaces it.
             ViewContext.Post((x) =>
             {
                 Tables.Clear();
@@ -1012,10 +1010,10 @@ namespace DraroNex.ViewModels
             ColumnIdentifiedCount = 0;
             Tables.Insert(0, SelectBlankTableText);
             TableSelected = Tables.First();
-            // The cached list includes the placeholder entry at index 0, so a search over all
-            // tables from the cache also passes the placeholder as a table name. The indexer
-            // overwrites any existing entry instead of throwing as Add would.
-            _databaseTablesCache[DatabaseSelected.ToUpper()] = (Tables != null && Tables.Count > 0) ? Tables.ToList() : new List<string>();
+            // The placeholder entry at index 0 is left out of the cached list, so a search over all
+            // tables from the cache passes only table names. The indexer overwrites any existing
+            // entry instead of throwing as Add would.
+            _databaseTablesCache[DatabaseSelected.ToUpper()] = (Tables != null && Tables.Count > 0) ? Tables.Skip(1).ToList() : new List<string>();
         }
 
         private void RefreshTablesException(Exception obj)
@@ -1093,7 +1091,10 @@ namespace DraroNex.ViewModels
             }
             catch (Exception exc)
             {
+                // A failed search ends and reaches the command's error handler.
                 _log.Error(exc.Message);
+                IsSearchInProgress = false;
+                throw;
             }
 
             IsSearchInProgress = false;
@@ -1105,14 +1106,14 @@ namespace DraroNex.ViewModels
         }
 
         /// <summary>
-        /// Runs inside the post-connect command, but the real work is posted to the UI thread, so
-        /// OnUpdateComplete may fire before the databases are loaded.
+        /// Runs inside the post-connect command and sends the work to the UI thread, so
+        /// OnUpdateComplete fires after the databases are loaded and a failure reaches OnAnyError.
         /// </summary>
         private void StartUpdatingUI(object obj)
         {
             if (ViewContext != null)
             {
-                ViewContext.Post((x) =>
+                ViewContext.Send((x) =>
                 {
                     Databases = new ObservableCollection<string>(_dashboardModel.PopulateDatabases());
                     Databases.Insert(0, SelectBlankDatabaseText);
@@ -1265,6 +1266,8 @@ namespace DraroNex.ViewModels
                 }, null);
 
             ColumnIdentifiedCount = 0;
+            // Table lists belong to the server that was connected.
+            _databaseTablesCache.Clear();
 
             ConnectContent = _connect;
             TooltipContent = "Connect To SQL Server Instance";
