@@ -170,8 +170,7 @@ namespace DraroNex
             btnLevelUp.Style = defaultStyle;
             btnResources.Style = defaultStyle;
             btnMoreFreeTools.Style = defaultStyle;
-            // The dashboard view is left visible here even when another tab is being activated.
-            _dashboardView.MakeVisible = true;
+            _dashboardView.MakeVisible = false;
             _levelUpView.MakeVisible = false;
             _resourcesView.MakeVisible = false;
             _moreFreeToolsView.MakeVisible = false;

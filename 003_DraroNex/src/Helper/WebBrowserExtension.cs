@@ -74,9 +74,13 @@ namespace DraroNex.Helper
         }
         public void WebBrowser_LoadCompleted(WebBrowser webBrowser, object sender,NavigationEventArgs e)
         {
-            // Having no document at all after loading also counts as a failed load.
+            // Having no document at all after loading also counts as a failed load, and leaves no
+            // document to run the script below in.
             if (webBrowser.Document == null)
+            {
                 LoadStaticHtmlPage(webBrowser);
+                return;
+            }
             else if (webBrowser.Document != null && (HTMLDocument)webBrowser.Document != null)
             {
                 var htmlDocument = (HTMLDocument)webBrowser.Document;

@@ -166,7 +166,7 @@ namespace DraroNex.Models
                     }
                     else
                     {
-                        new ApplicationException("Unable to parse date from the web page.");
+                        throw new ApplicationException("Unable to parse date from the web page.");
                     }
                 }
             }

@@ -29,19 +29,21 @@ namespace DraroNex.ViewModels
         /// <param name="progress">The progress.</param>
         public AsyncRelayCommand(Action<object> action, Predicate<object> canExecute = null, Action<object> completed = null, Action<Exception> error = null, Action<object> progress = null)
         {
-            // Runs on a background thread, so the action must not touch UI objects directly.
+            this._worker.WorkerSupportsCancellation = true;
+
+            // Runs on a background thread, so the action must not touch UI objects directly. A
+            // cancel asked for while it runs marks the run cancelled once it returns.
             this._worker.DoWork += (s, e) =>
             {
-                // Requery so bound controls see IsBusy and disable while the action runs.
-                CommandManager.InvalidateRequerySuggested();
                 action(e.Argument);
+                e.Cancel = this._worker.CancellationPending;
             };
 
             // Any exception from the action arrives in e.Error, so completed and error never both
-            // run. DoWork sets no Result, so completed receives null.
+            // run, and a cancelled run calls neither. DoWork sets no Result, so completed receives null.
             this._worker.RunWorkerCompleted += (s, e) =>
             {
-                if (completed != null && e.Error == null)
+                if (completed != null && e.Error == null && !e.Cancelled)
                 {
                     completed(e.Result);
                 }
@@ -65,7 +67,7 @@ namespace DraroNex.ViewModels
         {
             if (this._worker.IsBusy)
             {
-                this._worker.Dispose();
+                this._worker.CancelAsync();
             }
         }
 
@@ -109,6 +111,9 @@ namespace DraroNex.ViewModels
             // RunWorkerAsync throws if the worker is already busy. Only CanExecute, through bound
             // controls, prevents a second call.
             this._worker.RunWorkerAsync(parameter);
+            // Requery on the calling thread so bound controls see IsBusy and disable while the
+            // action runs.
+            CommandManager.InvalidateRequerySuggested();
         }
 
         #endregion Public Methods

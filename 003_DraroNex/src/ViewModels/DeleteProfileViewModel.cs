@@ -157,6 +157,7 @@ namespace DraroNex.ViewModels
             {
                 //Set Message
                 bool value = iderMessage.ShowWindow("All user created profiles will be deleted. Are you sure?", Models.MelretroMessageBoxIcon.Warning, Models.MelretroMessageBoxButtonCaption.YesNo);
+                IsRestoredPerformed = value;
                 if (value)
                 {
                     MelretroProfileOperations.RemoveAllProfiles();
