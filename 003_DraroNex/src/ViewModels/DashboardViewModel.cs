@@ -1093,11 +1093,12 @@ namespace DraroNex.ViewModels
             {
                 // A failed search ends and reaches the command's error handler.
                 _log.Error(exc.Message);
-                IsSearchInProgress = false;
                 throw;
             }
-
-            IsSearchInProgress = false;
+            finally
+            {
+                IsSearchInProgress = false;
+            }
         }
 
         private void Hyperlink_RequestNavigate(object obj)
