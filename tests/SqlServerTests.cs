@@ -29,7 +29,7 @@ namespace DraroNex.Tests
         {
             Server = new TdsServer(Catalog, 0);
             Server.Start();
-            Resolve<IConnectToServerModel>().OnConnetionComplete += Completed.Add;
+            Resolve<IConnectToServerModel>().OnConnectionComplete += Completed.Add;
             MelretroProfileOperations.LoadMasterProfile();
         }
 
@@ -80,7 +80,7 @@ namespace DraroNex.Tests
             connection.Password = ExtensionClass.ConvertToSecureString(Catalog.Password);
             MelretroAppContainer.Stop();
             MelretroAppContainer.Start();
-            Resolve<IConnectToServerModel>().OnConnetionComplete += Completed.Add;
+            Resolve<IConnectToServerModel>().OnConnectionComplete += Completed.Add;
 
             Resolve<IConnectToServerViewModel>().ReConnect();
 
@@ -168,15 +168,15 @@ namespace DraroNex.Tests
 
             List<ColumnDetails> customer = dashboard.PopulateColumnDetails(summaries[1].RecordIdentifier);
             Assert.Equal(new[] { "EmailAddress:%email%", "FirstName:%first%name%", "LastName:%last%name%", "Phone_Number:%phone%" },
-                customer.Select(x => x.MatchedColmuns + ":" + x.StringMatched));
+                customer.Select(x => x.MatchedColumns + ":" + x.StringMatched));
             Assert.All(customer, x => Assert.Equal("dbo.Customer", x.SchemaTableName));
             ColumnDetails card = Assert.Single(dashboard.PopulateColumnDetails(summaries[0].RecordIdentifier));
             Assert.Equal("Sales billing.Payment CreditCardNumber varchar 19 %card%num%",
-                string.Join(" ", card.DatabaseName, card.SchemaTableName, card.MatchedColmuns, card.DataType, card.MaxLength, card.StringMatched));
+                string.Join(" ", card.DatabaseName, card.SchemaTableName, card.MatchedColumns, card.DataType, card.MaxLength, card.StringMatched));
 
             string csv = Path.Combine(DataFolder, "export.csv");
             dashboard.OnDashboardExportReport += report => Resolve<ISelectExportFormatModel>().SaveFile(report, csv);
-            card.MatchedColmuns = "Card \"Number\", Old";
+            card.MatchedColumns = "Card \"Number\", Old";
             dashboard.DashboardExportReport(customer.Concat(new[] { card }).ToList());
 
             string[] lines = File.ReadAllLines(csv);

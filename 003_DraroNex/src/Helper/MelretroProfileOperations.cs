@@ -822,9 +822,9 @@ namespace DraroNex.Helper
         /// <returns></returns>
         internal static bool IsMelretroDefaultProfile(string profileName)
         {
-            Profile tempDeafultProfile = GetActiveProfile();
+            Profile activeProfile = GetActiveProfile();
             
-            return (tempDeafultProfile != null && tempDeafultProfile.Name == AllSearchString);
+            return (activeProfile != null && activeProfile.Name == AllSearchString);
         }
 
         /// <summary>

@@ -134,7 +134,7 @@ namespace DraroNex.Helper
                 // Stored first so the fallback in the catch block picks the matching local file.
                 _dynamicServerPageKeysEnum = dynamicServerPageKeysEnum;
                 _url = Utility.ReadFromConfig(_dynamicServerPageKeysEnum.ToString());
-                UseDispatcherIfNeccessary(webBrowser, () => webBrowser.Navigate(new Uri(_url)));               
+                UseDispatcherIfNecessary(webBrowser, () => webBrowser.Navigate(new Uri(_url)));               
             }
             catch (Exception ex)
             {
@@ -155,7 +155,7 @@ namespace DraroNex.Helper
                     uri.Scheme == Uri.UriSchemeHttps ||
                     uri.Scheme == Uri.UriSchemeMailto);
         }
-        void UseDispatcherIfNeccessary(WebBrowser webBrowser, Action actionToBeExecuted)
+        void UseDispatcherIfNecessary(WebBrowser webBrowser, Action actionToBeExecuted)
         {
             // Run on the browser's UI thread when called from another thread
             if (!webBrowser.Dispatcher.CheckAccess())
@@ -176,7 +176,7 @@ namespace DraroNex.Helper
                 {
                     // Becomes the allowed address checked in WebBrowser_Navigating.
                     _url = fileName.Replace("\\", "/");
-                    UseDispatcherIfNeccessary(webBrowser, () => webBrowser.Navigate(new Uri(_url)));                  
+                    UseDispatcherIfNecessary(webBrowser, () => webBrowser.Navigate(new Uri(_url)));                  
                 }
             }
             catch (Exception ex)

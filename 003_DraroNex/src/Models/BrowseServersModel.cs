@@ -83,8 +83,8 @@ namespace DraroNex.Models
             finally
             {
                 // Elapsed time is logged even when enumeration fails.
-                var iLog = MelretroAppContainer.ResolveInstance(typeof(TracerX.Logger)) as TracerX.Logger;
-                iLog.Info($"Time taken for retrieving SQL Instances is {sw.ElapsedMilliseconds}Milliseconds");
+                var log = MelretroAppContainer.ResolveInstance(typeof(TracerX.Logger)) as TracerX.Logger;
+                log.Info($"Time taken for retrieving SQL Instances is {sw.ElapsedMilliseconds}Milliseconds");
             }
         }
         #endregion

@@ -7,7 +7,7 @@ namespace DraroNex.Models
     {
         public string DatabaseName { get; set; }
         public string SchemaTableName { get; set; }
-        public string MatchedColmuns { get; set; }      
+        public string MatchedColumns { get; set; }      
         public string DataType { get; set; }
         public int MaxLength { get; set; }
         public string StringMatched { get; set; }

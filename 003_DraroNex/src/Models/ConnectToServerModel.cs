@@ -7,7 +7,7 @@ namespace DraroNex.Models
 {
    /// <summary>
    /// Tests a connection to a SQL Server instance by opening and closing it, then reports the
-   /// outcome to OnConnetionComplete subscribers.
+   /// outcome to OnConnectionComplete subscribers.
    /// </summary>
    public class ConnectToServerModel : Interfaces.Models.IConnectToServerModel
     {
@@ -24,7 +24,7 @@ namespace DraroNex.Models
             {
                 // Raised before validation, so subscribers see a start even when no attempt is
                 // made.
-                OnConneting?.Invoke();            
+                OnConnecting?.Invoke();            
 
                 if (password == "" || userName == "")
                     isConnected = false;
@@ -79,7 +79,7 @@ namespace DraroNex.Models
                 // Runs after success and after every failure. The shared HostInformation from the
                 // container is updated in place, so every holder of it sees the new server,
                 // credentials and status.
-                if (OnConnetionComplete != null)
+                if (OnConnectionComplete != null)
                 {
                     var hostInformation = MelretroAppContainer.ResolveInstance(typeof(HostInformation)) as HostInformation;
                     // hostName holds the trimmed value once the split above has run.
@@ -88,7 +88,7 @@ namespace DraroNex.Models
                     hostInformation.ConnectionParameters.UserName = userName;
                     hostInformation.ConnectionParameters.AuthType = authType;
                     hostInformation.Status = isConnected ? ConnectionStatus.Connected : ConnectionStatus.Failed;
-                    OnConnetionComplete(hostInformation);
+                    OnConnectionComplete(hostInformation);
                 }
             }
             return isConnected;
@@ -105,7 +105,7 @@ namespace DraroNex.Models
             machineName = hostName;
             try
             {
-                OnConneting?.Invoke();
+                OnConnecting?.Invoke();
 
                 if (hostName == "")
                     isConnected = false;
@@ -149,7 +149,7 @@ namespace DraroNex.Models
             }
             finally
             {
-                if (OnConnetionComplete != null)
+                if (OnConnectionComplete != null)
                 {
                     var hostInformation = MelretroAppContainer.ResolveInstance(typeof(HostInformation)) as HostInformation;
                     // Unlike the login overload, this stores the name as passed, including any
@@ -157,7 +157,7 @@ namespace DraroNex.Models
                     hostInformation.ConnectionParameters.ServerName = hostName;
                     hostInformation.ConnectionParameters.AuthType = authType;
                     hostInformation.Status = isConnected ? ConnectionStatus.Connected : ConnectionStatus.Failed;
-                    OnConnetionComplete(hostInformation);
+                    OnConnectionComplete(hostInformation);
                 }
             }
             return isConnected;
@@ -165,8 +165,8 @@ namespace DraroNex.Models
         #endregion
         #region model specific events
         //IConnectToServerModel view models
-        public event Interfaces.Models.ConnectEventHandler OnConneting;
-        public event Interfaces.Models.ConnectionCompleteEventHandler OnConnetionComplete;    
+        public event Interfaces.Models.ConnectEventHandler OnConnecting;
+        public event Interfaces.Models.ConnectionCompleteEventHandler OnConnectionComplete;    
         #endregion
     }
 }

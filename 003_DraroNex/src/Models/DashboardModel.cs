@@ -438,11 +438,11 @@ namespace DraroNex.Models
                         // character, e.g. "cust%" becomes "^cust.*?$". Other regex characters in the
                         // pattern are not escaped.
                         var searchPattern = string.Format("^{0}$", tempsearchPattern.Replace("%", ".*?").Replace("_", "."));
-                        if (columnDetailsByRecordIdentifier.Any(x => System.Text.RegularExpressions.Regex.IsMatch(x.MatchedColmuns.ToLower(), searchPattern)))
+                        if (columnDetailsByRecordIdentifier.Any(x => System.Text.RegularExpressions.Regex.IsMatch(x.MatchedColumns.ToLower(), searchPattern)))
                         {
                             // Clones are taken so StringMatched is not written onto the cached
                             // objects.
-                            var filterList = columnDetailsByRecordIdentifier.Where(x => System.Text.RegularExpressions.Regex.IsMatch(x.MatchedColmuns.ToLower(), searchPattern)).ToList().DeepClone();
+                            var filterList = columnDetailsByRecordIdentifier.Where(x => System.Text.RegularExpressions.Regex.IsMatch(x.MatchedColumns.ToLower(), searchPattern)).ToList().DeepClone();
                             for (int ctr = 0; ctr < filterList.Count(); ctr++)
                             {
                                 columnDetails.Add(filterList[ctr]);
@@ -458,7 +458,7 @@ namespace DraroNex.Models
                     }
                     // Keeps the first entry per column name, so a column matched by several
                     // patterns shows once.
-                    columnDetails = columnDetails.GroupBy(m => m.MatchedColmuns).Select(grp => grp.First()).OrderBy(x => x.MatchedColmuns).ToList();
+                    columnDetails = columnDetails.GroupBy(m => m.MatchedColumns).Select(grp => grp.First()).OrderBy(x => x.MatchedColumns).ToList();
                 }
             }
             catch  (Exception ex)
@@ -572,15 +572,15 @@ namespace DraroNex.Models
                         {
                             while (reader.Read())
                             {
-                                var clmDetail = new ColumnDetails();
-                                clmDetail.DatabaseName = Convert.ToString(reader.GetValue(0));
-                                clmDetail.SchemaTableName = Convert.ToString(reader.GetValue(1));
-                                clmDetail.MatchedColmuns = Convert.ToString(reader.GetValue(2));
-                                clmDetail.DataType = Convert.ToString(reader.GetValue(3));
-                                clmDetail.MaxLength = Convert.ToInt32(reader.GetValue(4));
+                                var columnDetail = new ColumnDetails();
+                                columnDetail.DatabaseName = Convert.ToString(reader.GetValue(0));
+                                columnDetail.SchemaTableName = Convert.ToString(reader.GetValue(1));
+                                columnDetail.MatchedColumns = Convert.ToString(reader.GetValue(2));
+                                columnDetail.DataType = Convert.ToString(reader.GetValue(3));
+                                columnDetail.MaxLength = Convert.ToInt32(reader.GetValue(4));
 
                                  // Rows are added to the cached list outside the lock.
-                                 columnDetails.Add(clmDetail);
+                                 columnDetails.Add(columnDetail);
                             }
                         }
                     }

@@ -56,7 +56,7 @@ namespace DraroNex.Models
             bool written = false;
             try
             {
-                string delimeter = ",";
+                string delimiter = ",";
 
                 // Building the Data rows.
                 StringBuilder sb = new StringBuilder();
@@ -69,7 +69,7 @@ namespace DraroNex.Models
                 string[] titles;
                 for (int rowIndex = 0; rowIndex < rowCount; rowIndex++)
                 {
-                    sb.AppendLine(string.Join(delimeter, rows[rowIndex]));
+                    sb.AppendLine(string.Join(delimiter, rows[rowIndex]));
 
                     foreach (ColumnDetails column in exportReportInfo.ColumnDetails)
                     {
@@ -77,12 +77,12 @@ namespace DraroNex.Models
 
                         titles[0] = column.DatabaseName;
                         titles[1] = column.SchemaTableName;
-                        titles[2] = column.MatchedColmuns;
+                        titles[2] = column.MatchedColumns;
                         titles[3] = column.DataType;
                         titles[4] = Convert.ToString(column.MaxLength);
                         titles[5] = column.StringMatched;
                         
-                        sb.AppendLine(string.Join(delimeter, titles.Select(QuoteField)));
+                        sb.AppendLine(string.Join(delimiter, titles.Select(QuoteField)));
                     }
                 }
                 // Overwrites any existing file. A write error reaches the caller; an error opening

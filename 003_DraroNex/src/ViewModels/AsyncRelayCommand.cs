@@ -10,7 +10,7 @@ namespace DraroNex.ViewModels
     public class AsyncRelayCommand : ICommand
     {
         /// <summary>
-        /// Field Predictae
+        /// Field Predicate
         /// </summary>
         private Predicate<object> _canExecute;
 

@@ -136,7 +136,7 @@ namespace DraroNex.ViewModels
         {
             // Enabled only with a selection. It only hides the dialog; the caller reads
             // SelectedMachineName afterwards.
-            get { return this._okCommand = this._okCommand ?? new RelayCommand(x => { IBrowseServers _view = MelretroAppContainer.ResolveInstance(typeof(IBrowseServers)) as IBrowseServers; _view.HideDailog(); }, x => this.SelectedMachineName != null); }
+            get { return this._okCommand = this._okCommand ?? new RelayCommand(x => { IBrowseServers _view = MelretroAppContainer.ResolveInstance(typeof(IBrowseServers)) as IBrowseServers; _view.HideDialog(); }, x => this.SelectedMachineName != null); }
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace DraroNex.ViewModels
                             // no effect while IsEnterKeyPressed is true.
                             this.SelectedMachineName = null;
                             IBrowseServers _view = MelretroAppContainer.ResolveInstance(typeof(IBrowseServers)) as IBrowseServers;
-                            _view.HideDailog();
+                            _view.HideDialog();
                         });
             }
         }

@@ -401,19 +401,19 @@ namespace DraroNex.ViewModels
         private void PopulateTableList(object obj)
         {
             //Getting all tables of database selected
-            List<string> result1 = new List<string>();
+            List<string> tableNames;
 
-            _databaseTablesCache.TryGetValue(DatabaseSelected.ToUpper(), out result1);
+            _databaseTablesCache.TryGetValue(DatabaseSelected.ToUpper(), out tableNames);
 
-            if (result1 == null || result1.Count == 0)
+            if (tableNames == null || tableNames.Count == 0)
             {
-                result1 = _dashboardModel.PopulateTables(DatabaseSelected);
-                _databaseTablesCache[DatabaseSelected.ToUpper()] = result1;
+                tableNames = _dashboardModel.PopulateTables(DatabaseSelected);
+                _databaseTablesCache[DatabaseSelected.ToUpper()] = tableNames;
             }
 
             // The placeholder always sits at index 0, and selecting it means all tables of the
             // database.
-            Tables = new ObservableCollection<string>(result1);
+            Tables = new ObservableCollection<string>(tableNames);
             Tables.Insert(0, SelectBlankTableText);
             TableSelected = Tables.First();
         }
@@ -500,8 +500,8 @@ namespace DraroNex.ViewModels
                 NotifyPropertyChanged("DatabaseTableSummarySelected");
 
                 ColumnDetailsInfo.Clear();
-                ICommand populateTablesCommand = new AsyncRelayCommand(GetColumnDetails, null, GetColumnDetailsCompleted, GetColumnDetailsException);
-                populateTablesCommand.Execute(null);
+                ICommand getColumnDetailsCommand = new AsyncRelayCommand(GetColumnDetails, null, GetColumnDetailsCompleted, GetColumnDetailsException);
+                getColumnDetailsCommand.Execute(null);
             }
         }
 
@@ -674,8 +674,8 @@ namespace DraroNex.ViewModels
             string exportedCsvPath = string.Empty;
             if (_selectExportFormatHandler.ShowWindow(out exportedCsvPath, ExportReportDefaultFileName))
             {
-                ICommand populateTablesCommand = new AsyncRelayCommand(GetExportReportData, null, GetExportReportDataCompleted, GetExportReportDataException);
-                populateTablesCommand.Execute(null);
+                ICommand exportCommand = new AsyncRelayCommand(GetExportReportData, null, GetExportReportDataCompleted, GetExportReportDataException);
+                exportCommand.Execute(null);
             }
         }
 
@@ -921,9 +921,9 @@ namespace DraroNex.ViewModels
             if (DatabaseTableSummarySelected != null)
             {
                 IsGetColumnDetailsInProgress = true;
-                // Details are sorted by MatchedColmuns. The setter replaces the whole collection,
+                // Details are sorted by MatchedColumns. The setter replaces the whole collection,
                 // so bindings to the old instance are updated through the change notification.
-                ColumnDetailsInfo = new ObservableCollection<ColumnDetails>(_dashboardModel.PopulateColumnDetails(DatabaseTableSummarySelected.RecordIdentifier).OrderBy(x => x.MatchedColmuns));
+                ColumnDetailsInfo = new ObservableCollection<ColumnDetails>(_dashboardModel.PopulateColumnDetails(DatabaseTableSummarySelected.RecordIdentifier).OrderBy(x => x.MatchedColumns));
             }
         }
 
@@ -1054,39 +1054,39 @@ namespace DraroNex.ViewModels
                         if (_cancellationTokenSourceForSearch.IsCancellationRequested)
                             break;
 
-                        List<string> result1 = new List<string>();
+                        List<string> tableNames;
 
                         // Unlike PopulateTableList, an entry holding an empty cached list is
                         // reused here and is not queried again.
-                        if (!_databaseTablesCache.TryGetValue(databaseName.ToUpper(), out result1))
+                        if (!_databaseTablesCache.TryGetValue(databaseName.ToUpper(), out tableNames))
                         {
-                            result1 = _dashboardModel.PopulateTables(databaseName);
+                            tableNames = _dashboardModel.PopulateTables(databaseName);
 
-                            _databaseTablesCache.Add(databaseName.ToUpper(), result1);
+                            _databaseTablesCache.Add(databaseName.ToUpper(), tableNames);
                         }
 
-                        _dashboardModel.PopulateDatabaseTableSummary(databaseName, result1, x => { PerformSearchInProgress(x); }, x => { PerformSearchCompleted(x); });
+                        _dashboardModel.PopulateDatabaseTableSummary(databaseName, tableNames, x => { PerformSearchInProgress(x); }, x => { PerformSearchCompleted(x); });
                     }
                 }
                 else
                 {
-                    List<string> result1 = new List<string>();
+                    List<string> tableNames;
                     string TableName = string.Empty;
                     TableName = TableSelected;
 
                     if (TableName == SelectBlankTableText)
                     {
                         // With all tables chosen, the list comes only from the cache that the
-                        // table load filled; if the load has not finished, result1 is null and is
+                        // table load filled; if the load has not finished, tableNames is null and is
                         // passed on as is.
-                        _databaseTablesCache.TryGetValue(DatabaseName.ToUpper(), out result1);
+                        _databaseTablesCache.TryGetValue(DatabaseName.ToUpper(), out tableNames);
                     }
                     else
                     {
-                        result1 = new List<string>() { TableSelected };
+                        tableNames = new List<string>() { TableSelected };
                     }
 
-                    _dashboardModel.PopulateDatabaseTableSummary(DatabaseName, result1, x => { PerformSearchInProgress(x); }, x => { PerformSearchCompleted(x); });
+                    _dashboardModel.PopulateDatabaseTableSummary(DatabaseName, tableNames, x => { PerformSearchInProgress(x); }, x => { PerformSearchCompleted(x); });
                 }
             }
             catch (Exception exc)
@@ -1173,8 +1173,8 @@ namespace DraroNex.ViewModels
         {
             if (_connectToServerModel != null)
             {
-                _connectToServerModel.OnConneting += new ConnectEventHandler(OnConnecting);
-                _connectToServerModel.OnConnetionComplete += new ConnectionCompleteEventHandler(OnConnetionComplete);
+                _connectToServerModel.OnConnecting += new ConnectEventHandler(OnConnecting);
+                _connectToServerModel.OnConnectionComplete += new ConnectionCompleteEventHandler(OnConnectionComplete);
             }
         }
 
@@ -1184,7 +1184,7 @@ namespace DraroNex.ViewModels
             LaunchConnectToServerCommand.CanExecute(null);
         }
 
-        private void OnConnetionComplete(HostInformation connectionStatus)
+        private void OnConnectionComplete(HostInformation connectionStatus)
         {
             // The status text is the server name on success and "Connection failed" otherwise;
             // ResetAllControls keeps that failure text and clears anything else.
@@ -1300,8 +1300,8 @@ namespace DraroNex.ViewModels
             {
                 // Unhooking stops the long-lived connection model from holding this view model and
                 // calling it after dispose.
-                _connectToServerModel.OnConneting -= new ConnectEventHandler(OnConnecting);
-                _connectToServerModel.OnConnetionComplete -= new ConnectionCompleteEventHandler(OnConnetionComplete);
+                _connectToServerModel.OnConnecting -= new ConnectEventHandler(OnConnecting);
+                _connectToServerModel.OnConnectionComplete -= new ConnectionCompleteEventHandler(OnConnectionComplete);
             }
 
             if (_cancellationTokenSourceForSearch != null)
@@ -1358,8 +1358,8 @@ namespace DraroNex.ViewModels
 
                 // Hooking OnDispose ties the release of the event subscriptions and cancellation
                 // sources to the container's lifetime rather than to this view model.
-                MelretroAppContainer appContiner = MelretroAppContainer.ResolveInstance(typeof(MelretroAppContainer)) as MelretroAppContainer;
-                appContiner.OnDispose += new MelretroAppContainer.DisposeHandler(app_OnDispose);
+                MelretroAppContainer appContainer = MelretroAppContainer.ResolveInstance(typeof(MelretroAppContainer)) as MelretroAppContainer;
+                appContainer.OnDispose += new MelretroAppContainer.DisposeHandler(app_OnDispose);
 
                 // ViewContext is captured only here, so the view model must be constructed on the
                 // UI thread; every Send and Post below marshals back to whatever context was

@@ -14,7 +14,7 @@ namespace DraroNex.ViewModels
         #region Private Member Variables
 
         private IDashboardViewModel _dashboardViewModel;
-        private INotificationRoutine _notificationRountine;
+        private INotificationRoutine _notificationRoutine;
         private IResourcesView _resourcesView;
 
         #endregion
@@ -23,7 +23,7 @@ namespace DraroNex.ViewModels
         public ResourcesViewModel()
         {
             _dashboardViewModel = MelretroAppContainer.ResolveInstance(typeof(IDashboardViewModel)) as IDashboardViewModel;
-            _notificationRountine = MelretroAppContainer.ResolveInstance(typeof(INotificationRoutine)) as INotificationRoutine;
+            _notificationRoutine = MelretroAppContainer.ResolveInstance(typeof(INotificationRoutine)) as INotificationRoutine;
             _resourcesView = MelretroAppContainer.ResolveInstance(typeof(IResourcesView)) as IResourcesView;
             BeginNotificationUpdateProcess();
         }
@@ -38,10 +38,10 @@ namespace DraroNex.ViewModels
         /// </summary>
         private void BeginNotificationUpdateProcess()
         {
-            if (_notificationRountine != null)
+            if (_notificationRoutine != null)
             {
-                _notificationRountine.OnUpdateReceived += _notificationRoutine_OnUpdateReceived;
-                _notificationRountine.CheckServerDataStatus(DynamicServerPageKeysEnum.ResourcesPage);
+                _notificationRoutine.OnUpdateReceived += _notificationRoutine_OnUpdateReceived;
+                _notificationRoutine.CheckServerDataStatus(DynamicServerPageKeysEnum.ResourcesPage);
             }
         }
 
@@ -49,7 +49,7 @@ namespace DraroNex.ViewModels
         {
             // Unsubscribes on the first update, so each check reloads at most once and a first-run
             // update never reloads.
-            _notificationRountine.OnUpdateReceived -= _notificationRoutine_OnUpdateReceived;
+            _notificationRoutine.OnUpdateReceived -= _notificationRoutine_OnUpdateReceived;
             if (!isFirstRun)
             {
                 if (showNotification)

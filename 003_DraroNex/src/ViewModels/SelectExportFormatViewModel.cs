@@ -137,10 +137,10 @@ namespace DraroNex.ViewModels
             // before touching its event.
             _dashboardModel = MelretroAppContainer.ResolveInstance(typeof(IDashboardModel)) as IDashboardModel;
             RegisterEvents();
-            MelretroAppContainer resourceCon = MelretroAppContainer.ResolveInstance(typeof(MelretroAppContainer)) as MelretroAppContainer;
+            MelretroAppContainer appContainer = MelretroAppContainer.ResolveInstance(typeof(MelretroAppContainer)) as MelretroAppContainer;
             // The handler is removed on container dispose so the dashboard event stops referencing
             // this view model.
-            resourceCon.OnDispose += new MelretroAppContainer.DisposeHandler(app_OnDispose);
+            appContainer.OnDispose += new MelretroAppContainer.DisposeHandler(app_OnDispose);
         }
 
         private void RegisterEvents()

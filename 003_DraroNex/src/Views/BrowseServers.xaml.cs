@@ -38,7 +38,7 @@ namespace DraroNex.Views
             return _viewModel.SelectedMachineName?.MachineName;
         }
 
-        public void HideDailog()
+        public void HideDialog()
         {
             HideWindow();
         }

@@ -10,8 +10,8 @@ namespace DraroNex.Interfaces.Models
         /// <summary>
         /// Raised when a connection attempt begins, before the result is known.
         /// </summary>
-        event ConnectEventHandler OnConneting;
-        event ConnectionCompleteEventHandler OnConnetionComplete;
+        event ConnectEventHandler OnConnecting;
+        event ConnectionCompleteEventHandler OnConnectionComplete;
         bool Connect(string userName, string password, string hostName, AuthenticationType authType);
         /// <summary>
         /// This overload takes no credentials, for authentication types that need none.

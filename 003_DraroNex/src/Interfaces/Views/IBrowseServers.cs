@@ -9,7 +9,7 @@ namespace DraroNex.Interfaces.Views
         /// Returns the chosen server name as a string.
         /// </summary>
         string ShowBrowseServers();
-        void HideDailog();
+        void HideDialog();
 
         void ProcessCompleted();
     }
