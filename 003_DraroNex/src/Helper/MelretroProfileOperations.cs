@@ -343,7 +343,7 @@ namespace DraroNex.Helper
             {
                 // Unlike the master overload, every string gets a new id here, so strings shared
                 // with the master are no longer linked to it by id.
-                searchstring.Id = GetNextIdentifier; ;
+                searchstring.Id = GetNextIdentifier;
             }
         }
 

@@ -28,7 +28,7 @@ namespace DraroNex.Helper
             // Silent is set on every navigation so the hosted browser suppresses its own dialog
             // boxes.
             SetSilent(webBrowser, true); // make it silent
-            if (webBrowser.Document != null && (HTMLDocument)webBrowser.Document != null)
+            if (webBrowser.Document != null)
             {
                 var htmlDocument = (HTMLDocument)webBrowser.Document;
                 //Loading static pages incase unable to load URLs
@@ -81,7 +81,7 @@ namespace DraroNex.Helper
                 LoadStaticHtmlPage(webBrowser);
                 return;
             }
-            else if (webBrowser.Document != null && (HTMLDocument)webBrowser.Document != null)
+            else
             {
                 var htmlDocument = (HTMLDocument)webBrowser.Document;
                 //Loading static pages incase unable to load URLs

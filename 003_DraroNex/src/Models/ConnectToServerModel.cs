@@ -56,7 +56,7 @@ namespace DraroNex.Models
             catch (UnauthorizedAccessException uEx)
             {
                 isConnected = false;
-                var ex = new Exceptions.ConnectToServerException($"Failed to connect {hostName}. {uEx.Message}", uEx);
+                new Exceptions.ConnectToServerException($"Failed to connect {hostName}. {uEx.Message}", uEx);
                 throw new Exception($"Failed to connect {hostName}. Access is denied.");
             }
             catch (Exception ex)
@@ -66,7 +66,7 @@ namespace DraroNex.Models
                 // kept for display.
                 if(ex.Message.Contains('('))
                 {
-                   var connEx = new Exceptions.ConnectToServerException($"Failed to connect {hostName}. {ex.Message}", ex);                   
+                   new Exceptions.ConnectToServerException($"Failed to connect {hostName}. {ex.Message}", ex);                   
                    throw new Exception($"Failed to connect {hostName}. {ex.Message.Split('(')[0]}");
                 }
                 else
@@ -101,8 +101,7 @@ namespace DraroNex.Models
         public bool Connect(string hostName, AuthenticationType authType)
         {
             var isConnected = false;
-            var machineName = string.Empty;
-            machineName = hostName;
+            var machineName = hostName;
             try
             {
                 OnConnecting?.Invoke();
@@ -131,7 +130,7 @@ namespace DraroNex.Models
             catch (UnauthorizedAccessException uEx)
             {
                 isConnected = false;
-                var ex = new Exceptions.ConnectToServerException($"Failed to connect {hostName}. {uEx.Message}", uEx);
+                new Exceptions.ConnectToServerException($"Failed to connect {hostName}. {uEx.Message}", uEx);
                 throw new Exception($"Failed to connect {hostName}. Access is denied.");
             }
             catch (SystemException sEx)
@@ -139,7 +138,7 @@ namespace DraroNex.Models
                 isConnected = false;
                 if (sEx.Message.Contains('('))
                 {
-                    var connEx = new Exceptions.ConnectToServerException($"Failed to connect {hostName}. {sEx.Message}", sEx);
+                    new Exceptions.ConnectToServerException($"Failed to connect {hostName}. {sEx.Message}", sEx);
                     throw new Exception($"Failed to connect {hostName}. {sEx.Message.Split('(')[0]}");
                 }
                 else

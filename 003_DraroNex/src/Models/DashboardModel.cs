@@ -179,7 +179,7 @@ namespace DraroNex.Models
             }
             catch (Exception ex)
             {
-                DatabaseException databaseException = new DatabaseException("Failed to get table list for database" + databaseName + ". More details - " + ex.Message);
+                new DatabaseException("Failed to get table list for database" + databaseName + ". More details - " + ex.Message);
             }
             return tableList;
         }
@@ -400,7 +400,7 @@ namespace DraroNex.Models
         /// </summary>
         public List<ColumnDetails> PopulateColumnDetails(Guid guid)
         {
-            List<string> columnNames = new List<string>(); ;
+            List<string> columnNames = new List<string>();
             List<ColumnDetails> columnDetailsByRecordIdentifier = null;
             List<ColumnDetails> columnDetails = new List<ColumnDetails>();
 

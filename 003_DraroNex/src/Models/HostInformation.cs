@@ -13,7 +13,7 @@ namespace DraroNex.Models
         {
             // Empty server and user names make ConnectionString skip SQL credentials until they
             // are set.
-            ConnectionParameters = new ConnectionInfo() { ServerName = string.Empty, UserName = string.Empty }; ;
+            ConnectionParameters = new ConnectionInfo() { ServerName = string.Empty, UserName = string.Empty };
             ConnectedServers = new List<string>();
         }
 

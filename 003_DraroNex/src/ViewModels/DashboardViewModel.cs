@@ -615,11 +615,9 @@ namespace DraroNex.ViewModels
         /// <returns></returns>
         bool LaunchCondition(object obj)
         {
-            bool result = false;
             // Connecting is blocked while a connection attempt is reported, while the dialog is
             // up, or while a search runs.
-            result = ServerConnectionStatus != _connecting && !_isConnectInProgress && !IsSearchInProgress;
-            return result;
+            return ServerConnectionStatus != _connecting && !_isConnectInProgress && !IsSearchInProgress;
         }
 
         /// <summary>
@@ -681,13 +679,11 @@ namespace DraroNex.ViewModels
 
         private string FormatServerName(string serverConnectionStatus)
         {
-            string formattedServerName = string.Empty;
             // The character class holds \ / " : ? * < > | and +, which are stripped out. The
             // argument is the connection status text, which holds the server name only while
             // connected; export is enabled only then.
             string illegalPattern = "[\\\\\\/\\\"\\:\\?\\*\\<\\>\\|+]";
-            formattedServerName = Regex.Replace(serverConnectionStatus, illegalPattern, "");
-            return formattedServerName;
+            return Regex.Replace(serverConnectionStatus, illegalPattern, "");
         }
         
         private void GetExportReportData(object obj)
@@ -1071,10 +1067,9 @@ namespace DraroNex.ViewModels
                 else
                 {
                     List<string> tableNames;
-                    string TableName = string.Empty;
-                    TableName = TableSelected;
+                    string tableName = TableSelected;
 
-                    if (TableName == SelectBlankTableText)
+                    if (tableName == SelectBlankTableText)
                     {
                         // With all tables chosen, the list comes only from the cache that the
                         // table load filled; if the load has not finished, tableNames is null and is

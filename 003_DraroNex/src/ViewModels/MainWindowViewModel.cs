@@ -208,15 +208,15 @@ namespace DraroNex.ViewModels
                     {
                         // A badge shows only if the user has not clicked that tab yet; each update
                         // sets just the targeted tab's badge.
-                        LevelUpNotification = notifyTo == MainTabs.LevelUp ? !hostInformation.IsLevelUpClicked : false;
+                        LevelUpNotification = !hostInformation.IsLevelUpClicked;
                     }
                     else if (notifyTo == MainTabs.Resources)
                     {
-                        ResourcesNotification = notifyTo == MainTabs.Resources ? (hostInformation != null ? !hostInformation.IsResourceesClicked : false) : false;
+                        ResourcesNotification = hostInformation != null ? !hostInformation.IsResourceesClicked : false;
                     }
                     else if (notifyTo == MainTabs.MoreFreeTools)
                     {
-                        MoreFreeToolsNotification = notifyTo == MainTabs.MoreFreeTools ? (hostInformation != null ? !hostInformation.IsMoreFreeToolsClicked : false) : false;
+                        MoreFreeToolsNotification = hostInformation != null ? !hostInformation.IsMoreFreeToolsClicked : false;
                     }
                 }
                 else

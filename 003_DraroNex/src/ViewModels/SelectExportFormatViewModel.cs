@@ -36,7 +36,7 @@ namespace DraroNex.ViewModels
         /// Relative path, combined with the user's documents folder in ExportReportToFile to give
         /// the dialog's starting folder.
         /// </summary>
-        string exportReportFolder = string.Format("Melretro\\SQLColumnSearch\\Export");
+        string exportReportFolder = "Melretro\\SQLColumnSearch\\Export";
         #endregion       
 
 
@@ -185,12 +185,11 @@ namespace DraroNex.ViewModels
         {
             if (_selectExportFormatHandler == null)
             {
-                _selectExportFormatHandler = (MelretroAppContainer.ResolveInstance(typeof(ISelectExportFormat))) as ISelectExportFormat;
+                _selectExportFormatHandler = MelretroAppContainer.ResolveInstance(typeof(ISelectExportFormat)) as ISelectExportFormat;
             }
             _selectExportFormatHandler.HideWindow();
-            // Always ends up false, which also disables the export command again for the next
-            // opening.
-            IsCsvYesChecked = IsCsvYesChecked ? !IsCsvYesChecked : IsCsvYesChecked;
+            // Unchecked again, which also disables the export command for the next opening.
+            IsCsvYesChecked = false;
         }
                      
 
