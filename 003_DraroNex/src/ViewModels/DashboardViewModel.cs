@@ -152,7 +152,7 @@ namespace DraroNex.ViewModels
                 // evaluated.
                 return _performSearchCommand ?? (_performSearchCommand = new AsyncRelayCommand(GetDatabaseTableSummaryDetails,
                    x => ConnectContent == _disconnect && !IsSearchInProgress
-                   && MelretroProfileOperations.GetActiveProfile() != null && MelretroProfileOperations.GetActiveProfile().Name != "AllSearchStrings",
+                   && MelretroProfileOperations.GetActiveProfile() != null && MelretroProfileOperations.GetActiveProfile().Name != MelretroProfileOperations.AllSearchString,
                     GetDatabaseTableSummaryDetailsCompleted, GetDatabaseTableSummaryDetailsException));
             }
         }
@@ -641,7 +641,7 @@ namespace DraroNex.ViewModels
             {
                 if (!ActiveProfileName.Equals(profile.Name))
                 {
-                    ActiveProfileName = profile.Name == "AllSearchStrings" ? "None Selected" : profile.Name;
+                    ActiveProfileName = profile.Name == MelretroProfileOperations.AllSearchString ? "None Selected" : profile.Name;
                     ClearDatabaseTableInfo();
                 }
                 else if (result)
@@ -1369,7 +1369,7 @@ namespace DraroNex.ViewModels
                 {
                     // "AllSearchStrings" is shown to the user as "None Selected";
                     // PerformSearchCommand also refuses to run while that profile is active.
-                    ActiveProfileName = profile.Name == "AllSearchStrings" ? "None Selected" : profile.Name;
+                    ActiveProfileName = profile.Name == MelretroProfileOperations.AllSearchString ? "None Selected" : profile.Name;
                 }
                 else
                 {

@@ -106,7 +106,7 @@ namespace DraroNex.ViewModels
             Profiles = new ObservableCollection<Profile>(MelretroProfileOperations.GetValidProfiles);
             // The "AllSearchStrings" profile is never offered as a preselected delete target, so
             // it starts with no selection.
-            SelectedProfile = ("AllSearchStrings" == MelretroProfileOperations.GetActiveProfile().Name) ? null : MelretroProfileOperations.GetActiveProfile();
+            SelectedProfile = (MelretroProfileOperations.AllSearchString == MelretroProfileOperations.GetActiveProfile().Name) ? null : MelretroProfileOperations.GetActiveProfile();
         }
 
         #endregion

@@ -90,7 +90,7 @@ namespace DraroNex.ViewModels
         public void InitData(string selectedProfileName)
         {
             // The "AllSearchStrings" profile is never listed for opening.
-            Profiles = new ObservableCollection<Profile>(MelretroProfileOperations.MasterProfile.Where(x => { return x.Name != "AllSearchStrings"; }));
+            Profiles = new ObservableCollection<Profile>(MelretroProfileOperations.MasterProfile.Where(x => { return x.Name != MelretroProfileOperations.AllSearchString; }));
             _activeProfileName = selectedProfileName;
             // "None Selected" maps to an empty name so no entry looks selected; only the name is
             // set here, so SelectedProfile stays as it was.
